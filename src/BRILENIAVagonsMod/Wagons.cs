@@ -59,7 +59,7 @@ namespace VagonsBRILENIA
             }
             catch (Exception e)
             {
-                base.Logger.LogWarning((object)$"Exception caught while executing Vagons awake: {e}");
+                base.Logger.LogWarning($"Exception caught while executing Vagons awake: {e}");
             }
         }
 
@@ -82,7 +82,7 @@ namespace VagonsBRILENIA
             }
             catch (Exception e)
             {
-                base.Logger.LogWarning((object)$"Exception caught while adding Localication for Vagons: {e}");
+                base.Logger.LogWarning($"Exception caught while adding Localication for Vagons: {e}");
             }
 
         }
@@ -98,7 +98,7 @@ namespace VagonsBRILENIA
             }
             catch (Exception e)
             {
-                base.Logger.LogWarning((object)$"Exception caught while loading Vagon bundle: {e}");
+                base.Logger.LogWarning($"Exception caught while loading Vagon bundle: {e}");
             }
 
         }
@@ -211,7 +211,7 @@ namespace VagonsBRILENIA
                 }
                 catch (Exception e)
                 {
-                    base.Logger.LogWarning((object)$"Exception caught while adding Vagons: {e}");
+                    base.Logger.LogWarning($"Exception caught while adding Vagons: {e}");
                 }
             }
             finally
@@ -239,7 +239,7 @@ namespace VagonsBRILENIA
 
                 catch (Exception e)
                 {
-                    base.Logger.LogWarning((object)$"Exception caught while adding AudioMixer to Vagons: {e}");
+                    base.Logger.LogWarning($"Exception caught while adding AudioMixer to Vagons: {e}");
                 }
 
             }
