@@ -27,7 +27,7 @@ namespace VagonsBRILENIA
         private CustomLocalization Localization;
         public AssetBundle WagonAssets;
         public ConfigEntry<bool> AddWagonsEnable;
-        public GameObject WagonCrate1;
+        public GameObject WagonCrate;
 
         public void CreateConfigurationValues()
         {
@@ -114,7 +114,7 @@ namespace VagonsBRILENIA
                     {
                         if (AddWagonsEnable.Value)
                         {   
-                            WagonCrate1 = WagonAssets.LoadAsset<GameObject>("WagonCrate_HW");
+                            WagonCrate = WagonAssets.LoadAsset<GameObject>("WagonCrate_HW");
                             GameObject crate = PrefabManager.Instance.GetPrefab("WagonCrate_HW");
                             if (crate != null)
                             {   
@@ -124,11 +124,10 @@ namespace VagonsBRILENIA
                             }
                             else
                             {
-                                CustomPrefab fab3 = new CustomPrefab(WagonCrate1, true);
-                                PrefabManager.Instance.AddPrefab(fab3);
+                                PrefabManager.Instance.AddPrefab(new CustomPrefab(WagonCrate, true));
                                 
                             }
-                            CustomPiece piece1 = new CustomPiece(Wagon, true, new PieceConfig
+                            CustomPiece ironWagon = new CustomPiece(Wagon, true, new PieceConfig
                             {
                                 PieceTable = "_HammerPieceTable",
                                 Category = "Misc",
@@ -160,7 +159,7 @@ namespace VagonsBRILENIA
                          }
                         }
                             });
-                            PieceManager.Instance.AddPiece(piece1);
+                            PieceManager.Instance.AddPiece(ironWagon);
                             var MediumVagon = WagonAssets.LoadAsset<GameObject>("WagonMedium_HW");
 
                             CustomPiece medium = new CustomPiece(MediumVagon, true, new PieceConfig
@@ -228,12 +227,12 @@ namespace VagonsBRILENIA
                 try
                 {
                     GameObject Wagon = PrefabManager.Instance.GetPrefab("Wagon_HW");
-                    GameObject Vagon2 = PrefabManager.Instance.GetPrefab("WagonMedium_HW");
+                    GameObject MediumVagon = PrefabManager.Instance.GetPrefab("WagonMedium_HW");
                     if (Wagon != null)
                     {
                         
                         Wagon.GetComponentInChildren<AudioSource>().outputAudioMixerGroup = AudioMan.instance.m_ambientMixer;
-                        Vagon2.GetComponentInChildren<AudioSource>().outputAudioMixerGroup = AudioMan.instance.m_ambientMixer;
+                        MediumVagon.GetComponentInChildren<AudioSource>().outputAudioMixerGroup = AudioMan.instance.m_ambientMixer;
                     }
                 }
 
